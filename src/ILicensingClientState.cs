@@ -1,0 +1,6 @@
+namespace Unity.Licensing.Server.Shared
+{
+    public interface ILicensingClientState
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Unity.Licensing.Ipc
+{
+    public interface IPipeContext
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace Unity.Licensing.Ipc
+{
+    public interface ISerializer
+    {
+        string Serialize<T>(T value);
+    }
+}

@@ -1,0 +1,6 @@
+namespace Unity.Licensing.Ipc.Notifications
+{
+    public abstract class Notification
+    {
+    }
+}
